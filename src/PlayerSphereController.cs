@@ -30,6 +30,17 @@ public class PlayerSphereController : MonoBehaviour
         playerManager = GetComponentInParent<PlayerManager>();
         previousFrame = transform.position;
     }
+    //Rolls by the arrow keys: a held key starts a move, which runs until the sphere arrives
+    void Update()
+    {
+        if (!isMoving && (Input.GetButton("Horizontal") || Input.GetButton("Vertical")))
+        {
+            Reset();
+            CalculateMovement();
+            isMoving = true;
+        }
+        Move();
+    }
     public void Reset()
     {
         // spaces scales horizontal speed, so Reset must run before moving, or the sphere moves at

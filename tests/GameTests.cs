@@ -157,4 +157,21 @@ public class GameTests
         Assert.Equal("Level 2", Level.lvlText.text);
         Assert.Equal(1, PlayerPrefs.GetInt("Level"));
     }
+
+    [Fact]
+    public void ArrowsRollTheSphereAndItsGoalRemovesItAfterTheLastLevel()
+    {
+        Run("click Play_Game", "key x", "key x");
+        var sphere = Shapes[0];
+        Run("arrow left");
+        Assert.Equal(new Vector3(1, 0, 1), sphere.transform.position);
+        Run("arrow right");
+        Assert.Equal(new Vector3(2, 0, 1), sphere.transform.position);
+        Assert.True(Level.tiles[1, 1].destoryed);
+        var music = GameObject.Find("LvlMusic");
+        Run("arrow right", "arrow right");
+        Assert.True(sphere == null);
+        Assert.Equal(0, Engine.scene);
+        Assert.True(music == null && GameObject.Find("LvlMusic"));
+    }
 }
