@@ -230,7 +230,7 @@ public class PlayerController : MonoBehaviour
                     if (canRemoveTiles)
                         playerManager.EndLevel();
                     else
-                        Destroy(gameObject);
+                        RemoveObject();
                 }
                 if (canRemoveTiles && playerManager.level.CheckFinish(pos,finishID))
                 {
