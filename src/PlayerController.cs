@@ -217,7 +217,7 @@ public class PlayerController : MonoBehaviour
                     else
                         RemoveObject();
                 }
-                if (canRemoveTiles && playerManager.level.CheckFinish(new Vector3(pos.x,pos.y,pos.z),finishID))
+                if (canRemoveTiles && playerManager.level.CheckFinish(pos,finishID))
                 {
                     playerManager.FinishObject(gameObject);
                 }
@@ -279,17 +279,17 @@ public class PlayerController : MonoBehaviour
                     if (canRemoveTiles)
                         playerManager.level.RemoveTile((int)(previousFrame.x + 1f), (int)previousFrame.z);
                     //Check if the new location is the finish, and flags a level end when all tiles have been removed in the playerManager
-                    if (canRemoveTiles && playerManager.level.CheckFinish(new Vector3(previousFrame.x,previousFrame.y,previousFrame.z),finishID))
+                    if (canRemoveTiles && playerManager.level.CheckFinish(previousFrame,finishID))
                     {
                         playerManager.FinishObject(gameObject);
                     }
                     //Determines if the new location is out of bounds, flagging a level reset
-                    if (canRemoveTiles && playerManager.level.CheckEmpty(new Vector3(previousFrame.x, previousFrame.y, previousFrame.z)))
+                    if (canRemoveTiles && playerManager.level.CheckEmpty(previousFrame))
                     {
                         playerManager.EndLevel();
                     }
                     //If not dealing with tile removal, just remove the target tile
-                    if (!canRemoveTiles && playerManager.level.CheckEmpty(new Vector3(previousFrame.x, previousFrame.y, previousFrame.z)))
+                    if (!canRemoveTiles && playerManager.level.CheckEmpty(previousFrame))
                     {
                         RemoveObject();
                     }
@@ -298,15 +298,15 @@ public class PlayerController : MonoBehaviour
                 {
                     if (canRemoveTiles)
                         playerManager.level.RemoveTile((int)previousFrame.x, (int)(previousFrame.z + 1f));
-                    if (canRemoveTiles && playerManager.level.CheckFinish(new Vector3(previousFrame.x, previousFrame.y, previousFrame.z),finishID))
+                    if (canRemoveTiles && playerManager.level.CheckFinish(previousFrame,finishID))
                     {
                         playerManager.FinishObject(gameObject);
                     }
-                    if (canRemoveTiles && playerManager.level.CheckEmpty(new Vector3(previousFrame.x, previousFrame.y, previousFrame.z)))
+                    if (canRemoveTiles && playerManager.level.CheckEmpty(previousFrame))
                     {
                         playerManager.EndLevel();
                     }
-                    if (!canRemoveTiles && playerManager.level.CheckEmpty(new Vector3(previousFrame.x, previousFrame.y, previousFrame.z)))
+                    if (!canRemoveTiles && playerManager.level.CheckEmpty(previousFrame))
                     {
                         RemoveObject();
                     }
