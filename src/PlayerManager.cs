@@ -126,8 +126,8 @@ public class PlayerManager : MonoBehaviour
                         {
                             if (shape != null)
                             {
-                                bool correction = shape.GetComponent<PlayerController>().CalculateMovement(direction);
-                                if (!correction)
+                                bool settled = shape.GetComponent<PlayerController>().CalculateMovement(direction);
+                                if (!settled)
                                 {
                                     movementCalculationsOngoing = false;
                                 }
