@@ -14,7 +14,7 @@ public class LevelManager : MonoBehaviour
 
         public int ID;
 
-        public GameObject isOccupied;
+        public GameObject occupant;
 
         public float fillRate;
 
@@ -26,7 +26,7 @@ public class LevelManager : MonoBehaviour
         {
             goTile = go;
             ID = i;
-            isOccupied = null;
+            occupant = null;
             fillRate = 0f;
             destoryed = false;
             soundPlayed = false;
@@ -183,7 +183,7 @@ public class LevelManager : MonoBehaviour
                 temp.GetComponent<MeshRenderer>().material = new Material(playerCube);
                 // The start cell is marked occupied so other cubes treat it as blocked from the
                 // first move.
-                tiles[data.x, data.y].isOccupied = temp;
+                tiles[data.x, data.y].occupant = temp;
                 GameObject.Find("Player_Manager(Clone)").GetComponent<PlayerManager>().shapes.Add(temp);
             }
             //Handle the Sphere player
@@ -196,7 +196,7 @@ public class LevelManager : MonoBehaviour
                 temp.transform.parent = GameObject.Find("Player_Manager(Clone)").transform;
                 temp.transform.position = new Vector3(data.x, 0f, data.y);
                 temp.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Disolve"));
-                tiles[data.x, data.y].isOccupied = temp;
+                tiles[data.x, data.y].occupant = temp;
                 GameObject.Find("Player_Manager(Clone)").GetComponent<PlayerManager>().shapes.Add(temp);
             }
             //Sets the tile to the correct height
@@ -324,8 +324,8 @@ public class LevelManager : MonoBehaviour
     {
         // The old cell is cleared using the object's current position before the new cell is
         // claimed.
-        tiles[(int)g.transform.position.x, (int)g.transform.position.z].isOccupied = null;
-        tiles[(int)pos.x, (int)pos.z].isOccupied = g;
+        tiles[(int)g.transform.position.x, (int)g.transform.position.z].occupant = null;
+        tiles[(int)pos.x, (int)pos.z].occupant = g;
     }
 
     //Checks if a tile is occupied and returns it
@@ -333,8 +333,8 @@ public class LevelManager : MonoBehaviour
     {
         if (tiles[(int)pos.x, (int)pos.z].goTile == null)
             return null;
-        if (tiles[(int)pos.x, (int)pos.z].isOccupied != null)
-            return tiles[(int)pos.x, (int)pos.z].isOccupied;
+        if (tiles[(int)pos.x, (int)pos.z].occupant != null)
+            return tiles[(int)pos.x, (int)pos.z].occupant;
         return null;
     }
 
@@ -343,7 +343,7 @@ public class LevelManager : MonoBehaviour
     {
         // Only a cube whose move is already settled counts as a blocker. This needs a
         // PlayerController on the occupant.
-        if (tiles[(int)pos.x, (int)pos.z].isOccupied != null && tiles[(int)pos.x, (int)pos.z].isOccupied.GetComponent<PlayerController>().calculatedMove)
+        if (tiles[(int)pos.x, (int)pos.z].occupant != null && tiles[(int)pos.x, (int)pos.z].occupant.GetComponent<PlayerController>().calculatedMove)
             return true;
         return false;
     }
@@ -355,7 +355,7 @@ public class LevelManager : MonoBehaviour
         {
             for (var j = 0; j < 12; j++)
             {
-                tiles[i, j].isOccupied = null;
+                tiles[i, j].occupant = null;
             }
         }
     }
